@@ -1,0 +1,14 @@
+using PelveTix.PIM.Core.Data;
+
+namespace PelveTix.PIM.Core.Models.TenantMigration;
+
+/// <summary>
+/// Has no columns of its own. Every field comes from PIM_MigrationModel.
+/// </summary>
+public class PIM_CustomerMigrationModel : PIM_MigrationModel
+{
+	//Empty model used for importing/exporting. Defines the table structure.
+	public PIM_CustomerMigrationModel()
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace PelveTix.PIM.Server.Areas.PIM.Models.ViewModels.ProductVariant;
+
+public class ProductVariantListViewModel
+{
+    /// <summary>
+    /// Starts empty rather than null, so the view can use it directly.
+    /// </summary>
+    public string SearchQuery { get; set; } = "";
+}
