@@ -7,7 +7,6 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using PelveTix.Shared.Core.Configuration;
-using PelveTix.Shared.Server.Code.Extensions;
 
 namespace PelveTix.PIM.Server
 {

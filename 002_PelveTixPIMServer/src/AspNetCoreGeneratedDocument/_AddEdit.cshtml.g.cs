@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_PIM_Views_Product__AddEdit), @"mvc.1.0.view", @"/Areas/PIM/Views/Product/_AddEdit.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

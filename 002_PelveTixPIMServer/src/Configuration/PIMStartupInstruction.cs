@@ -39,6 +39,8 @@ namespace PelveTix.PIM.Server.Configuration
             container.DependencyResolvers.Add(new PIMDependencyPhysicalFileResolver());
 
             container.MenuLayers.Add(new PIMCore_MainMenuLayer());
+            container.MenuLayers.Add(new PIMSample_ExtendedMainMenuLayer());
+            container.MenuLayers.Add(new PIMSample_DeveloperMenuLayer());
 
             container.DependencyResolvers.Add(new PIMDependencyCoreResolver());
             container.AuthInMemoryTestDataList.Add(new PIMAuthInMemoryTestData());

@@ -3,7 +3,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Swashbuckle.AspNetCore.SwaggerUI;
 using Microsoft.AspNetCore.Builder;
 using Swashbuckle.AspNetCore.SwaggerGen;
-using PelveTix.Base.Server.StartupConfigures;
 using PelveTix.Shared.Server.Code.Api;
 using PelveTix.Shared.Server.StartupConfigures;
 

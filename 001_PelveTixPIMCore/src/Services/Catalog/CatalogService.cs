@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
-using PelveTix.Auth.Contract.Exceptions;
 using PelveTix.PIM.Core.Data;
 using PelveTix.PIM.Core.Data.Entities;
 using PelveTix.PIM.Core.Models.Catalog;
@@ -8,7 +7,6 @@ using PelveTix.PIM.Server.Code.Helpers;
 using PelveTix.Shared.Core.Data;
 using PelveTix.Shared.Core.Helpers.DateTimeProvider;
 using PelveTix.Shared.Core.Models;
-using PelveTix.Shared.Core.Security;
 using PelveTix.Shared.Core.Services;
 using PelveTix.Shared.Core.Types;
 

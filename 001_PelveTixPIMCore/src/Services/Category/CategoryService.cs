@@ -2,7 +2,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Storage;
 using PelveTix.PIM.Core.Data.Entities;
 using PelveTix.PIM.Core.Data;
-using PelveTix.PIM.Core.Data.Entities.Interfaces;
 using PelveTix.PIM.Core.Models.Category;
 using PelveTix.PIM.Server.Code.Helpers;
 using PelveTix.Shared.Core.Data;
@@ -19,9 +18,9 @@ public class CategoryService : ICategoryService
     private readonly ICustomFieldValueService _customFieldValueService;
     private readonly IDateTimeProvider _dateTimeProvider;
     private readonly IInstanceContractBaseCreator _instanceContractBaseCreator;
-    private IPIMDbFactory _dbFactory;
+    private ICustomDbFactory _dbFactory;
 
-    public CategoryService(IPIMStorage storage, ICustomFieldValueService customFieldValueService, IDateTimeProvider dateTimeProvider, IDbTransactionHandler customDbTransactionHandler, IInstanceContractBaseCreator instanceContractBaseCreator, IPIMDbFactory dbFactory)
+    public CategoryService(IPIMStorage storage, ICustomFieldValueService customFieldValueService, IDateTimeProvider dateTimeProvider, IDbTransactionHandler customDbTransactionHandler, IInstanceContractBaseCreator instanceContractBaseCreator, ICustomDbFactory dbFactory)
     {
         _storage = storage;
         _customFieldValueService = customFieldValueService;

@@ -8,7 +8,6 @@ using PelveTix.PIM.Core.Data;
 using PelveTix.PIM.Core.Data.Entities;
 using PelveTix.PIM.Core.Definitions;
 using PelveTix.PIM.Core.Models.Customer;
-using PelveTix.PIM.Core.Models.Options;
 using PelveTix.PIM.Server.Code.Helpers;
 using PelveTix.Shared.Core.Data;
 using PelveTix.Shared.Core.Helpers.DateTimeProvider;
@@ -17,7 +16,6 @@ using PelveTix.Shared.Core.Services;
 using PelveTix.Shared.Core.Models;
 using PelveTix.Shared.Core.Types;
 using PelveTix.Shared.Core;
-using PelveTix.PIM.Core.Helpers;
 
 namespace PelveTix.PIM.Core.Services.Customer
 {
@@ -36,11 +34,11 @@ namespace PelveTix.PIM.Core.Services.Customer
         /// </summary>
         private readonly IInstanceContractBaseCreator _instanceContractBaseCreator;
         private readonly SharedIdHelper _idHelper;
-        private IPIMDbFactory _dbFactory;
+        private ICustomDbFactory _dbFactory;
 
         public CustomerService(IPIMStorage storage, ICustomFieldValueService customFieldValueService,
            IDateTimeProvider dateTimeProvider, IDbTransactionHandler customDbTransactionHandler, 
-           IInstanceContractBaseCreator instanceContractBaseCreator, SharedIdHelper idHelper, IPIMDbFactory dbFactory)
+           IInstanceContractBaseCreator instanceContractBaseCreator, SharedIdHelper idHelper, ICustomDbFactory dbFactory)
         {
             _storage = storage;
             _customFieldValueService = customFieldValueService;

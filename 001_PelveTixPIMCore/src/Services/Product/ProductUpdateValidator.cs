@@ -12,7 +12,7 @@ namespace PelveTix.PIM.Core.Services.Product
     /// </summary>
     public class ProductUpdateValidator : RuleValidator
     {
-        public ProductUpdateValidator(ProductUpdateModel data, Data.Entities.Product productEntity, bool categoryMustExistValidation, Category category)
+        public ProductUpdateValidator(ProductUpdateModel data, Data.Entities.Product productEntity, bool categoryMustExistValidation, Data.Entities.Category category)
         {
             _rules = new List<IValidationRule>
             {

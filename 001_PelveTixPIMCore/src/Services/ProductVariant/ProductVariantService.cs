@@ -3,7 +3,6 @@ using Microsoft.EntityFrameworkCore.Storage;
 using PelveTix.PIM.Core.Data;
 using PelveTix.PIM.Core.Data.Entities;
 using PelveTix.PIM.Core.Models.ProductVariant;
-using PelveTix.PIM.Core.Services.ProductVariant.QueryBuilder;
 using PelveTix.PIM.Core.Services.ProductVariant.ValidationRules;
 using PelveTix.PIM.Server.Code.Helpers;
 using PelveTix.Shared.Core.Data;
@@ -24,7 +23,7 @@ public class ProductVariantService : IProductVariantService
     private readonly ICustomFieldValueService _customFieldValueService;
     private readonly IDateTimeProvider _dateTimeProvider;
     private readonly IInstanceContractBaseCreator _instanceContractBaseCreator;
-    private IPIMDbFactory _dbFactory;
+    private ICustomDbFactory _dbFactory;
 
     public ProductVariantService
     (
@@ -33,7 +32,7 @@ public class ProductVariantService : IProductVariantService
         IDateTimeProvider dateTimeProvider,
         IDbTransactionHandler customDbTransactionHandler,
         IInstanceContractBaseCreator instanceContractBaseCreator,
-        IPIMDbFactory dbFactory
+        ICustomDbFactory dbFactory
     )
     {
         _storage = storage;
@@ -73,7 +72,7 @@ public class ProductVariantService : IProductVariantService
             return response;
         }
 
-        Product product = null;
+        Data.Entities.Product product = null;
         // When the check is off, product stays null and the validator is told not to require it.
         if (productMustExistValidation)
         {
@@ -222,7 +221,7 @@ public class ProductVariantService : IProductVariantService
             return response;
         }
 
-        Product product = null;
+        Data.Entities.Product product = null;
         if (productMustExistValidation)
         {
             // Unlike AddAsync, deleted products are loaded here too, so ProductValidator reports

@@ -5,7 +5,6 @@ using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using PelveTix.Auth.Contract.Models;
 using PelveTix.Base.Core.Data.Entities;
-using PelveTix.Base.Server.Code.Base.BaseServices;
 using PelveTix.PIM.Core.Data;
 using PelveTix.PIM.Core.Definitions;
 using PelveTix.PIM.Core.Models.API;

@@ -10,7 +10,7 @@ namespace PelveTix.PIM.Core.Services.ProductVariant.ValidationRules;
 public class ProductValidator : IValidationRule
 {
     private readonly ProductVariantValidationModel _data;
-    private readonly Product _product;
+    private readonly Data.Entities.Product _product;
 
     public static string ProductNotExistErrorMessage => "The requested product does not exist";
 
@@ -18,7 +18,7 @@ public class ProductValidator : IValidationRule
 
     public static string ProductIdInvalidErrorMessage => "The requested product object is missing a valid ID value";
 
-    public ProductValidator(ProductVariantValidationModel data, Product product)
+    public ProductValidator(ProductVariantValidationModel data, Data.Entities.Product product)
     {
         _data = data;
         _product = product;

@@ -1,15 +1,11 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System.Linq;
-using PelveTix.Auth.Contract.Enums;
 using PelveTix.Auth.Contract.Attributes;
-using PelveTix.Auth.Contract.Authorization;
 using System.Security.Claims;
 using System;
 using PelveTix.Base.Server.Authorization.FiltersAndAttributes;
 using Microsoft.AspNetCore.Http;
-using PelveTix.Shared.Server.Client;
-using PelveTix.Shared.Server.Client.Services;
 using System.Runtime.CompilerServices;
 
 namespace PelveTix.PIM.Server.Areas.PIM.Controllers

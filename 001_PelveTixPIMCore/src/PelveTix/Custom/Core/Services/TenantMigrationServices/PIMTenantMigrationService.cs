@@ -9,12 +9,11 @@ using PelveTix.PIM.Core.Services.TenantMigration;
 using PelveTix.Shared.Core.Helpers;
 using PelveTix.Shared.Core.Helpers.DateTimeProvider;
 using PelveTix.Shared.Core.Models.TenantMigration;
-using PelveTix.Shared.Core.Models.TenantMigration.Csv;
 using PelveTix.Shared.Core.Services;
 using PelveTix.Shared.Core.SharedImplementations.AuthContract;
 
 
-namespace PelveTix.Custom.Core.Services.TenantMigrationServices;
+namespace PelveTix.PIM.Core.Services.TenantMigrationServices;
 
 
 public class PIMTenantMigrationService : ITenantMigrationService, IConfigSortable

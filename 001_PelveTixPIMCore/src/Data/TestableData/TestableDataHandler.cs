@@ -1,0 +1,6 @@
+namespace PelveTix.PIM.Core.Data.TestableData;
+
+// SKELETON
+public class TestableDataHandler
+{
+}

@@ -1,0 +1,19 @@
+using PelveTix.PIM.Core.Data;
+using PelveTix.PIM.Core.Services.Category;
+using PelveTix.Shared.Core.Models.CustomField;
+
+namespace PelveTix.PIM.Core.Models.Category
+{
+    public class CategoryAddModel : CategoryValidationModel
+    {
+        public string? CategoryId { get; set; }
+        public string? Name { get; set; }
+        public string? Description { get; set; }
+        public string? FriendlyId { get; set; }
+        public string? ExternalId { get; set; }
+        public string? TenantId { get; set; }
+        public DataEntrySource DataEntrySource { get; set; }
+        public DateTime? SyncDateUtc { get; set; }
+        public List<AddCustomFieldValueModel> CustomFieldValues { get; set; } = new();
+    }
+}

@@ -1,0 +1,31 @@
+using PelveTix.PIM.Core.Data;
+using PelveTix.PIM.Core.Models.Address;
+using PelveTix.PIM.Core.Services.Customer;
+using PelveTix.Shared.Core.Models.CustomField;
+
+namespace PelveTix.PIM.Core.Models.Customer;
+
+/// <summary>
+/// Input for creating a customer. CustomFieldValues is set in the constructor and Address by its
+/// initialiser, so neither is null on a new instance.
+/// </summary>
+public class CustomerAddModel : CustomerValidationModel
+{
+    public CustomerAddModel()
+    {
+        CustomFieldValues = new();
+    }
+
+    public string? CustomerId { get; set; }
+    public string? Name { get; set; }
+    public string? Description { get; set; }
+    public string? FriendlyId { get; set; }
+    public string? ExternalId { get; set; }
+    public string? TenantId { get; set; }
+    public DataEntrySource DataEntrySource { get; set; }
+    public DateTime? SyncDateUtc { get; set; }
+    public AddressAddModel Address { get; set; } = new();
+    public string? OrganizationNumber { get; set; }
+    public string? GLN { get; set; }
+    public List<AddCustomFieldValueModel> CustomFieldValues { get; set; }
+}

@@ -1,0 +1,29 @@
+using PelveTix.PIM.Core.Data;
+using PelveTix.PIM.Core.Models.Address;
+using PelveTix.PIM.Core.Models.Catalog;
+using PelveTix.Shared.Core.Models.CustomField;
+
+namespace PelveTix.PIM.Core.Models.Customer;
+
+public class CustomerGetModel : CustomFieldInDataTableBaseModel
+{
+    public string? CustomerId { get; set; }
+    public string? Name { get; set; }
+    public string? Description { get; set; }
+    public string? FriendlyId { get; set; }
+    public string? ExternalId { get; set; }
+    public DataEntrySource DataEntrySource { get; set; }
+    public DateTime? SyncDateUtc { get; set; }
+    public DateTime CreatedUtc { get; set; }
+    public DateTime ModifiedUtc { get; set; }
+    /// <summary>
+    /// Stored UTC values are converted to the server's local time zone for display, as yyyy-MM-dd
+    /// HH:mm with seconds dropped.
+    /// </summary>
+    public string CreatedDisplayDate => CreatedUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm");
+    public string ModifiedDisplayDate => ModifiedUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm");
+    public string? OrganizationNumber { get; set; }
+    public string? GLN { get; set; }
+    public AddressGetModel? Address { get; set; }
+    public List<CatalogGetModel> Catalogs { get; set; } = new();
+}

@@ -1,0 +1,26 @@
+using PelveTix.PIM.Core.Data;
+using PelveTix.Shared.Core.Models.CustomField;
+
+namespace PelveTix.PIM.Core.Models.ProductVariant
+{
+    public class ProductVariantGetModel : CustomFieldInDataTableBaseModel
+    {
+        public string? ProductVariantId { get; set; }
+        public string? Name { get; set; }
+        public string? Description { get; set; }
+        public string? FriendlyId { get; set; }
+        public string? ExternalId { get; set; }
+        public DataEntrySource DataEntrySource { get; set; }
+        public DateTime? SyncDateUtc { get; set; }
+        public DateTime CreatedUtc { get; set; }
+        public DateTime ModifiedUtc { get; set; }
+        public string? ProductId { get; set; }
+        public string? ProductName { get; set; }
+        /// <summary>
+        /// Stored UTC values are converted to the server's local time zone for display, as
+        /// yyyy-MM-dd HH:mm with seconds dropped.
+        /// </summary>
+        public string CreatedDisplayDate => CreatedUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm");
+        public string ModifiedDisplayDate => ModifiedUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm");
+    }
+}

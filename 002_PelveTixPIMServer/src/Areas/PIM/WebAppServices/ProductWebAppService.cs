@@ -1,0 +1,14 @@
+using PelveTix.PIM.Core.Data;
+
+namespace PelveTix.PIM.Server.Areas.PIM.WebAppServices;
+
+// SKELETON: members are added by the screens that call them.
+public class ProductWebAppService
+{
+    private readonly IPIMStorage _storage;
+
+    public ProductWebAppService(IPIMStorage storage)
+    {
+        _storage = storage;
+    }
+}
