@@ -15,4 +15,14 @@ public class StartTests(PIMAppFactory factory)
         Assert.Contains("/api/pim/exporttemplate/{templateId}/vendors", paths);
         Assert.Contains("/api/custom/PIMSampleAuthApi/SimplestBasicAuth", paths);
     }
+
+    [Fact]
+    public async Task Signed_in_admin_sees_the_pim_menu()
+    {
+        var client = await factory.SignedInClientAsync();
+        var page = await client.GetStringAsync("/Account/Login");
+
+        Assert.Contains("Signed in as <strong>vg.admin</strong>", page);
+        Assert.Contains(">Product variants<", page.Replace("</i> ", ">"));
+    }
 }
