@@ -20,9 +20,14 @@ public static class TestClientExtensions
     /// <summary>Reads the antiforgery token of the form on formPageUrl and posts the fields with it.</summary>
     public static async Task<HttpResponseMessage> PostFormAsync(this HttpClient client, string formPageUrl, string postUrl, Dictionary<string, string> fields)
     {
-        var page = await client.GetStringAsync(formPageUrl);
-        var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        var content = new Dictionary<string, string>(fields) { ["__RequestVerificationToken"] = token };
+        var content = new Dictionary<string, string>(fields) { ["__RequestVerificationToken"] = await client.AntiforgeryTokenAsync(formPageUrl) };
         return await client.PostAsync(postUrl, new FormUrlEncodedContent(content));
+    }
+
+    /// <summary>The antiforgery token of the form on formPageUrl, for a post that is not a plain form (a file upload).</summary>
+    public static async Task<string> AntiforgeryTokenAsync(this HttpClient client, string formPageUrl)
+    {
+        var page = await client.GetStringAsync(formPageUrl);
+        return Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
     }
 }

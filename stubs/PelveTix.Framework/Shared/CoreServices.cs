@@ -66,6 +66,13 @@ namespace PelveTix.Shared.Core.Configuration
             {
                 config.AddJsonFile(Path.Combine(BasePath, file), optional: true, reloadOnChange: false);
             }
+            // Environment variables and the command line still override the files, as in the default host.
+            foreach (var source in config.Sources.Where(x => x is Microsoft.Extensions.Configuration.EnvironmentVariables.EnvironmentVariablesConfigurationSource
+                         or Microsoft.Extensions.Configuration.CommandLine.CommandLineConfigurationSource).ToList())
+            {
+                config.Sources.Remove(source);
+                config.Sources.Add(source);
+            }
         }
 
         /// <summary>The module settings file alone, read into the given type.</summary>

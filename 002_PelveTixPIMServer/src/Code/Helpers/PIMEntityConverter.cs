@@ -153,6 +153,10 @@ namespace PelveTix.PIM.Server.Code.Helpers
                     SyncDateUtc = entity.SyncDateUtc,
                     DataEntrySource = entity.DataEntrySource,
 
+                    // ExternalId and OrganizationNumber were not copied, so the overview lost them
+                    // and an edit form built from this model blanked them on save.
+                    ExternalId = entity.ExternalId,
+                    OrganizationNumber = entity.OrganizationNumber,
                     GLN = entity.GLN,
                 };
 
@@ -170,6 +174,36 @@ namespace PelveTix.PIM.Server.Code.Helpers
                 // matching how Product handles Category.
                 model.Address = entity.Address != null ? PIMEntityConverter.AddressHelper.EntityToGetModel(entity.Address) : new AddressGetModel();
                 return model;
+            }
+        }
+        #endregion
+
+        #region Vendor
+
+        public static class VendorHelper
+        {
+            /// <summary>
+            /// Like CustomerHelper: a vendor without an address gets an empty AddressGetModel.
+            /// </summary>
+            public static VendorGetModel EntityToGetModel(Vendor entity)
+            {
+                return new VendorGetModel
+                {
+                    VendorId = entity.VendorId,
+                    Name = entity.Name,
+                    Description = entity.Description,
+                    FriendlyId = entity.FriendlyId,
+                    ExternalId = entity.ExternalId,
+
+                    CreatedUtc = entity.CreatedUtc,
+                    ModifiedUtc = entity.ModifiedUtc,
+                    SyncDateUtc = entity.SyncDateUtc,
+                    DataEntrySource = entity.DataEntrySource,
+
+                    OrganizationNumber = entity.OrganizationNumber,
+                    GLN = entity.GLN,
+                    Address = entity.Address != null ? PIMEntityConverter.AddressHelper.EntityToGetModel(entity.Address) : new AddressGetModel()
+                };
             }
         }
         #endregion

@@ -124,8 +124,9 @@ public class ExcelProductImportReader
         {
             var rawValue = GetCellValue(worksheet, headerRowNumber, columnNumber);
             // A blank header cell still counts as a column while the row above has text, giving a
-            // header with an empty field key.
-            var nextRawValue = GetCellValue(worksheet, headerRowNumber - 1, columnNumber);
+            // header with an empty field key. A header in row 1 has no row above: reading row 0 made
+            // ClosedXML throw.
+            var nextRawValue = headerRowNumber > 1 ? GetCellValue(worksheet, headerRowNumber - 1, columnNumber) : string.Empty;
             if (string.IsNullOrWhiteSpace(rawValue) && string.IsNullOrEmpty(nextRawValue))
             {
                 break;

@@ -1,4 +1,5 @@
 using PelveTix.PIM.Core.Data;
+using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.Extensions.Logging;
 using PelveTix.PIM.Server.Areas.PIM.Models.ViewModels.CategoryProducts;
 using PelveTix.PIM.Core.Services.Category;
@@ -47,6 +48,15 @@ public class CategoryProductWebAppService
             throw new NullReferenceException("No category found with provided id: "+categoryId);
         }
         return new CategoryProductViewModel { CategoryId =category.CategoryId, CategoryName = category.Name };
+    }
+
+    /// <summary>The tenant's live products that are not in the category, to choose from.</summary>
+    public List<SelectListItem> GetProductsToAdd(string tenantId, string categoryId)
+    {
+        return _storage.Products.Where(x => x.TenantId == tenantId && x.DeletedUtc == null && x.CategoryId != categoryId)
+            .OrderBy(x => x.Name)
+            .Select(x => new SelectListItem(x.FriendlyId + " - " + x.Name, x.ProductId))
+            .ToList();
     }
 
     public ServerResponse AddProducts(List<string> ids, string categoryId, string tenantId)

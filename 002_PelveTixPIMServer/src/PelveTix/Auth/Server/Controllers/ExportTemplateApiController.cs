@@ -53,8 +53,8 @@ namespace PelveTix.Auth.Server.Controllers
 
         /// <summary>
         /// Looks up the template only within the caller's tenant and only if it is not
-        /// soft-deleted. It returns a null task, not a task holding null, when no such template
-        /// exists. Callers must test the awaited result for null and send a 404.
+        /// soft-deleted. It returns a task holding null when no such template exists (a null task
+        /// made the await throw, a 500), and callers send a 404 for it.
         /// </summary>
         private Task<SyncResponse> BuildSyncResponseAsync(string tenantId, string templateId, string catalogId,
             long latestModifiedTick, int page, int take)
@@ -66,7 +66,7 @@ namespace PelveTix.Auth.Server.Controllers
 
             if (template == null)
             {
-                return null;
+                return Task.FromResult<SyncResponse>(null);
             }
 
             // The resolved entity service is cast with "as", so a service that does not implement
