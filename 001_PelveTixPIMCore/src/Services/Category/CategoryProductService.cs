@@ -41,6 +41,7 @@ public class CategoryProductService
         }
 
         var now = _dateTimeProvider.Now();
+        var added = false;
         foreach (var id in ids ?? new List<string>())
         {
             var product = _storage.Products.FirstOrDefault(x => x.ProductId == id && x.TenantId == tenantId && x.DeletedUtc == null);
@@ -56,10 +57,14 @@ public class CategoryProductService
             }
             product.CategoryId = categoryId;
             product.ModifiedUtc = now;
+            added = true;
         }
 
-        category.ModifiedUtc = now;
-        _storage.SaveChanges();
+        if (added)
+        {
+            category.ModifiedUtc = now;
+            _storage.SaveChanges();
+        }
         return response;
     }
 
