@@ -17,7 +17,7 @@ using PelveTix.Shared.Server.Code.Exporting;
 using PelveTix.Shared.Server.Configuration;
 using PelveTix.Shared.Server.Services;
 
-if (args.Length == 0)
+if (args.Length < 2)
 {
     Console.WriteLine("""
         Run from 002_PelveTixPIMServer/src after the program has started there once:

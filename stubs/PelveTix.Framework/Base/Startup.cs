@@ -165,6 +165,10 @@ namespace PelveTix.Base.Server
             var logger = app.ApplicationServices.GetRequiredService<ILoggerFactory>().CreateLogger(typeof(BaseStartup));
             var routingDefinitions = container.RoutingDefinitions.OrderBy(x => (x as IConfigSortable)?.GetSortOrder() ?? 0).ToList();
 
+            if (environment.IsDevelopment())
+            {
+                app.UseDeveloperExceptionPage();
+            }
             foreach (var routing in routingDefinitions)
             {
                 routing.Register(app, environmentMode);

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using PelveTix.Base.Server;
+using PelveTix.PIM.Core.Data.DataImporters.ExcelImport.Models;
 using PelveTix.PIM.Core.Data.DataImporters.ExcelImport.Services;
 using PelveTix.PIM.Core.Definitions;
 using PelveTix.PIM.Server.Areas.PIM.Models.ViewModels.Product;
@@ -125,7 +126,17 @@ namespace PelveTix.PIM.Server.Areas.PIM.Controllers
             }
 
             await using var stream = file.OpenReadStream();
-            return View(await _productImportService.ImportAsync(stream, TenantId));
+            try
+            {
+                return View(await _productImportService.ImportAsync(stream, TenantId));
+            }
+            catch (DocumentFormat.OpenXml.Packaging.OpenXmlPackageException)
+            {
+                return View(ProductImportResult.Failed(new List<ProductImportValidationError>
+                {
+                    new() { ErrorCode = "InvalidFile", Message = "The file could not be read as an .xlsx workbook." }
+                }));
+            }
         }
 
         private IActionResult FormWithErrors(ProductAddOrEditViewModel model, ServerResponse response)
