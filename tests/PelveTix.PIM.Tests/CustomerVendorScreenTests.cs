@@ -41,6 +41,19 @@ public class CustomerVendorScreenTests(PIMAppFactory factory)
     }
 
     [Fact]
+    public async Task Customer_search_finds_a_name_starting_with_A_ring_by_its_lower_and_upper_case_start()
+    {
+        var tag = Guid.NewGuid().ToString("N")[..8];
+        var id = await AddCustomerAsync($"Åkerö {tag} Gård");
+        var client = await factory.SignedInClientAsync();
+
+        foreach (var search in new[] { $"åkerö {tag}", $"ÅKERÖ {tag}" })
+        {
+            Assert.Contains("Overview/" + id, await client.GetStringAsync("/PIM/Customer/List?searchQuery=" + Uri.EscapeDataString(search)));
+        }
+    }
+
+    [Fact]
     public async Task Added_customer_opens_on_its_overview_with_address_country_and_catalogs()
     {
         var friendlyId = "CU-" + Guid.NewGuid().ToString("N")[..8];

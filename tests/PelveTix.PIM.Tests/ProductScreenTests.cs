@@ -197,6 +197,14 @@ public class ProductScreenTests(PIMAppFactory factory)
             Storage(x => x.Products.Where(p => p.ProductId == first || p.ProductId == second).OrderBy(p => p.Name).Select(p => p.Name).ToArray()));
     }
 
+    [Fact]
+    public async Task Import_of_a_file_that_is_no_workbook_answers_with_the_invalid_file_message()
+    {
+        var page = await UploadAsync("product_internal_id;product_internal_name\nP1;Name\n"u8.ToArray(), "products.csv");
+
+        Assert.Contains("<td>InvalidFile</td>", page);
+    }
+
     private static string NewId() => "T" + Guid.NewGuid().ToString("N")[..12];
 
     private static Dictionary<string, string> ProductForm(string productId, string friendlyId, string name, string categoryId, string modifiedUtcDate) => new()
@@ -241,12 +249,16 @@ public class ProductScreenTests(PIMAppFactory factory)
         }
         using var stream = new MemoryStream();
         workbook.SaveAs(stream);
+        return await UploadAsync(stream.ToArray(), "products.xlsx");
+    }
 
+    private async Task<string> UploadAsync(byte[] file, string fileName)
+    {
         var client = await factory.SignedInClientAsync();
         var content = new MultipartFormDataContent
         {
             { new StringContent(await client.AntiforgeryTokenAsync("/PIM/Product/Import")), "__RequestVerificationToken" },
-            { new ByteArrayContent(stream.ToArray()), "file", "products.xlsx" }
+            { new ByteArrayContent(file), "file", fileName }
         };
         var response = await client.PostAsync("/PIM/Product/Import", content);
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);

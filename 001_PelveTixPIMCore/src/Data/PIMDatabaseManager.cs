@@ -78,7 +78,8 @@ namespace PelveTix.PIM.Core.Data
         /// <summary>
         /// The given SQL names its tables [PIM].Table. SQLite reads [PIM] as a database name, so
         /// every opened connection attaches its own database file under that name (a pooled
-        /// connection keeps it).
+        /// connection keeps it). Its lower() lowercases every letter, as .NET and SQL Server do,
+        /// where SQLite's own lowercases A-Z only.
         /// </summary>
         private class AttachPIMInterceptor : DbConnectionInterceptor
         {
@@ -96,6 +97,7 @@ namespace PelveTix.PIM.Core.Data
 
             private static DbCommand? CreateAttachCommand(DbConnection connection)
             {
+                ((SqliteConnection)connection).CreateFunction("lower", (string? text) => text?.ToLower(), isDeterministic: true);
                 using (var check = connection.CreateCommand())
                 {
                     check.CommandText = "SELECT COUNT(*) FROM pragma_database_list WHERE name = 'PIM'";

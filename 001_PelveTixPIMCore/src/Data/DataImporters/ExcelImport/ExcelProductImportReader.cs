@@ -21,7 +21,7 @@ public class ExcelProductImportReader
     {
         // The workbook is disposed when Read returns, so every cell value is copied out as a
         // string before that.
-        using var workbook = new XLWorkbook(stream);
+        using var workbook = OpenWorkbook(stream);
         var worksheet = workbook.Worksheets.First();
 
         // The header row is the first row whose column A reads "product_internal_id",
@@ -85,6 +85,22 @@ public class ExcelProductImportReader
         }
 
         return result;
+    }
+
+    /// <summary>
+    /// A file that cannot be opened as a workbook throws InvalidDataException, whatever the
+    /// packaging or ClosedXML threw for it.
+    /// </summary>
+    private static XLWorkbook OpenWorkbook(Stream stream)
+    {
+        try
+        {
+            return new XLWorkbook(stream);
+        }
+        catch (Exception exception)
+        {
+            throw new InvalidDataException("The file could not be read as an .xlsx workbook.", exception);
+        }
     }
 
     /// <summary>

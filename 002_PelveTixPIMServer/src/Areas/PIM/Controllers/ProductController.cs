@@ -130,7 +130,7 @@ namespace PelveTix.PIM.Server.Areas.PIM.Controllers
             {
                 return View(await _productImportService.ImportAsync(stream, TenantId));
             }
-            catch (DocumentFormat.OpenXml.Packaging.OpenXmlPackageException)
+            catch (InvalidDataException)
             {
                 return View(ProductImportResult.Failed(new List<ProductImportValidationError>
                 {
