@@ -78,11 +78,18 @@ namespace PelveTix.PIM.Core.Data
         /// <summary>
         /// The given SQL names its tables [PIM].Table. SQLite reads [PIM] as a database name, so
         /// every opened connection attaches its own database file under that name (a pooled
-        /// connection keeps it). Its lower() lowercases every letter, as .NET and SQL Server do,
-        /// where SQLite's own lowercases A-Z only.
+        /// connection keeps it). Each connection it creates gets a lower() that lowercases every
+        /// letter, as .NET and SQL Server do, where SQLite's own lowercases A-Z only; the
+        /// connection registers it again on every open.
         /// </summary>
         private class AttachPIMInterceptor : DbConnectionInterceptor
         {
+            public override DbConnection ConnectionCreated(ConnectionCreatedEventData eventData, DbConnection result)
+            {
+                ((SqliteConnection)result).CreateFunction("lower", (string? text) => text?.ToLower(), isDeterministic: true);
+                return result;
+            }
+
             public override void ConnectionOpened(DbConnection connection, ConnectionEndEventData eventData)
             {
                 using var command = CreateAttachCommand(connection);
@@ -97,7 +104,6 @@ namespace PelveTix.PIM.Core.Data
 
             private static DbCommand? CreateAttachCommand(DbConnection connection)
             {
-                ((SqliteConnection)connection).CreateFunction("lower", (string? text) => text?.ToLower(), isDeterministic: true);
                 using (var check = connection.CreateCommand())
                 {
                     check.CommandText = "SELECT COUNT(*) FROM pragma_database_list WHERE name = 'PIM'";
