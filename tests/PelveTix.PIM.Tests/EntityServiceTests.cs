@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using PelveTix.PIM.Core.Data;
 using PelveTix.PIM.Core.Data.Entities;
 using PelveTix.PIM.Core.Models.Catalog;
@@ -144,6 +145,16 @@ public class EntityServiceTests(PIMAppFactory factory)
         Assert.Equal("Entity has been modified", Assert.Single((await Update(kind, Id("a"), "F", "B", modified.AddMinutes(-1))).Errors));
         await Delete(kind, Id("a"));
         Assert.Equal(NotFound, (await Update(kind, Id("a"), "F", "B", modified)).Errors.Distinct().Single());
+    }
+
+    [Theory]
+    [MemberData(nameof(Kinds))]
+    public async Task A_write_that_fails_rethrows_its_own_exception(string kind)
+    {
+        await Add(kind, Id("a"), "F", "A");
+
+        await Assert.ThrowsAsync<DbUpdateException>(() => Add(kind, Id("a"), "G", "A"));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Update(kind, Id("a"), "F", "B", cancellationToken: new CancellationToken(true)));
     }
 
     [Theory]
@@ -308,23 +319,23 @@ public class EntityServiceTests(PIMAppFactory factory)
 
     /// <summary>An edit that starts from the stored ModifiedUtc unless another is given.</summary>
     private Task<ServerResponse> Update(string kind, string id, string friendlyId, string name, DateTime? modifiedUtc = null, string relationId = null,
-        bool mustExist = false, DataEntrySource source = DataEntrySource.Manual)
+        bool mustExist = false, DataEntrySource source = DataEntrySource.Manual, CancellationToken cancellationToken = default)
     {
         var modified = modifiedUtc ?? Stored(kind, id).ModifiedUtc;
         return kind switch
         {
             "customer" => Call<ICustomerService>(s => s.UpdateAsync(new CustomerUpdateModel
-                { CustomerId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, Address = { City = name } }, _tenant)),
+                { CustomerId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, Address = { City = name } }, _tenant, cancellationToken)),
             "vendor" => Call<IVendorService>(s => s.UpdateAsync(new VendorUpdateModel
-                { VendorId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, Address = { City = name } }, _tenant)),
+                { VendorId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, Address = { City = name } }, _tenant, cancellationToken)),
             "catalog" => Call<ICatalogService>(s => s.UpdateAsync(new CatalogUpdateModel
-                { CatalogId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified }, _tenant)),
+                { CatalogId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified }, _tenant, cancellationToken)),
             "category" => Call<ICategoryService>(s => s.UpdateAsync(new CategoryUpdateModel
-                { CategoryId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified }, _tenant)),
+                { CategoryId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified }, _tenant, cancellationToken)),
             "product" => Call<IProductService>(s => s.UpdateAsync(new ProductUpdateModel
-                { ProductId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, CategoryId = relationId }, _tenant, default, mustExist)),
+                { ProductId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, CategoryId = relationId }, _tenant, cancellationToken, mustExist)),
             _ => Call<IProductVariantService>(s => s.UpdateAsync(new ProductVariantUpdateModel
-                { ProductVariantId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, ProductId = relationId }, _tenant, default, mustExist))
+                { ProductVariantId = id, FriendlyId = friendlyId, Name = name, DataEntrySource = source, ModifiedUtcDate = modified, ProductId = relationId }, _tenant, cancellationToken, mustExist))
         };
     }
 

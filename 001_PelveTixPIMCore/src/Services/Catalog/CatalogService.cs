@@ -96,9 +96,10 @@ public class CatalogService : ICatalogService
 		catch (Exception)
 		{
 			// Each rollback is guarded because the exception may come before one or both
-			// transactions were opened. The exception is rethrown so the caller sees the failure.
-			if (dbBaseContextTransaction != null) await dbBaseContextTransaction.RollbackAsync();
-			if (dbContextTransaction != null) await dbContextTransaction.RollbackAsync();
+			// transactions were opened, or after the using declarations disposed (and so rolled
+			// back) them. The exception is rethrown so the caller sees the failure.
+			if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+			if (dbContextTransaction?.GetDbTransaction().Connection != null) await dbContextTransaction.RollbackAsync();
 			throw;
 		}
 
@@ -218,8 +219,8 @@ public class CatalogService : ICatalogService
 		}
 		catch (Exception)
 		{
-			if (dbBaseContextTransaction != null) await dbBaseContextTransaction.RollbackAsync(cancellationToken);
-			if (dbContextTransaction != null) await dbContextTransaction.RollbackAsync(cancellationToken);
+			if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync(cancellationToken);
+			if (dbContextTransaction?.GetDbTransaction().Connection != null) await dbContextTransaction.RollbackAsync(cancellationToken);
 			throw;
 		}
 

@@ -122,9 +122,10 @@ public class CategoryService : ICategoryService
         }
         catch (Exception)
         {
-            // Both transactions are rolled back, then the exception is rethrown unchanged.
-            await dbBaseContextTransaction?.RollbackAsync();
-            await dbPIMContextTransaction?.RollbackAsync();
+            // Both transactions are rolled back, then the exception is rethrown unchanged. One the
+            // using blocks already disposed was rolled back there and has no connection left.
+            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
             throw;
         }
 
@@ -236,8 +237,8 @@ public class CategoryService : ICategoryService
         }
         catch (Exception)
         {
-            await dbBaseContextTransaction?.RollbackAsync();
-            await dbPIMContextTransaction?.RollbackAsync();
+            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
             throw;
         }
 

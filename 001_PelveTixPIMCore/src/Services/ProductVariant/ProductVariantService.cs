@@ -152,8 +152,8 @@ public class ProductVariantService : IProductVariantService
         }
         catch (Exception)
         {
-            await dbBaseContextTransaction?.RollbackAsync();
-            await dbPIMContextTransaction?.RollbackAsync();
+            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
             throw;
         }
 
@@ -288,8 +288,8 @@ public class ProductVariantService : IProductVariantService
         }
         catch (Exception)
         {
-            await dbBaseContextTransaction?.RollbackAsync();
-            await dbPIMContextTransaction?.RollbackAsync();
+            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
             throw;
         }
 

@@ -165,8 +165,8 @@ namespace PelveTix.PIM.Core.Services.Vendor
             }
             catch (Exception)
             {
-                await dbBaseContextTransaction?.RollbackAsync()!;
-                await dbPIMContextTransaction?.RollbackAsync()!;
+                if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+                if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
                 // The exception is rethrown, so only validation problems come back in Errors.
                 throw;
             }
@@ -309,8 +309,8 @@ namespace PelveTix.PIM.Core.Services.Vendor
             }
             catch (Exception)
             {
-                await dbBaseContextTransaction?.RollbackAsync()!;
-                await dbPIMContextTransaction?.RollbackAsync()!;
+                if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
+                if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
                 throw;
             }
 
