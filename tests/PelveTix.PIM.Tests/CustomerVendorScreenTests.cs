@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.Encodings.Web;
 using System.Text.RegularExpressions;
 using PelveTix.PIM.Core.Data;
 using PelveTix.PIM.Core.Data.Entities;
@@ -136,7 +137,7 @@ public class CustomerVendorScreenTests(PIMAppFactory factory)
         var friendlyId = "VE-" + Guid.NewGuid().ToString("N")[..8];
         var client = await factory.SignedInClientAsync();
 
-        var added = await client.PostFormAsync("/PIM/Vendor/Add", "/PIM/Vendor/Add", new() { ["FriendlyId"] = friendlyId, ["Name"] = "Seed Supply", ["Address.CountryCode"] = "SE" });
+        var added = await client.PostFormAsync("/PIM/Vendor/Add", "/PIM/Vendor/Add", new() { ["FriendlyId"] = friendlyId, ["Name"] = "Seed Supply", ["Address.CountryCode"] = "CI" });
         var vendor = Read(x => x.Vendors.Single(v => v.FriendlyId == friendlyId && v.TenantId == Tenant));
         var overview = await client.GetStringAsync(added.Headers.Location!.ToString());
         var list = await client.GetStringAsync($"/PIM/Vendor/List?searchQuery={friendlyId}");
@@ -146,7 +147,7 @@ public class CustomerVendorScreenTests(PIMAppFactory factory)
         });
         var deleted = await client.PostFormAsync("/PIM/Vendor/Add", $"/PIM/Vendor/Delete?id={vendor.VendorId}", new());
 
-        Assert.Contains("Sweden", overview);
+        Assert.Contains(HtmlEncoder.Default.Encode("Côte d'Ivoire"), overview);
         Assert.Contains($"/PIM/Vendor/Overview/{vendor.VendorId}", list);
         Assert.Equal(HttpStatusCode.Redirect, edited.StatusCode);
         Assert.Equal(HttpStatusCode.Redirect, deleted.StatusCode);

@@ -442,7 +442,7 @@ WriteAttributeValue("", 5978, link, 5978, 10, false);
     });
 
     function searchCategories(searchQuery, onSuccessCallback) {
-        AjaxManager.Send('/Pim/Category/SearchMinified?searchQuery=' + searchQuery, {
+        AjaxManager.Send('/Pim/Category/SearchMinified?searchQuery=' + encodeURIComponent(searchQuery), {
             type: 'POST',
             contentType: 'application/json',
             callback: function (data, success) {

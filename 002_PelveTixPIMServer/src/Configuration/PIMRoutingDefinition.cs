@@ -82,13 +82,12 @@ namespace PelveTix.PIM.Server.Configuration
             app.Use(async (context, next) =>
             {
                 var path = context.Request.Path.Value;
-                // Requests under /Test/ are served by the PIM routes. Replace rewrites every
-                // occurrence of "Test" in the path, not only the first segment. For example,
-                // /Test/TestItems/Index becomes /PIM/PIMItems/Index. The check is case-sensitive,
-                // so /test/ is not rewritten.
+                // Requests under /Test/ are served by the PIM routes. Only the first segment is
+                // rewritten, so /Test/TestItems/Index becomes /PIM/TestItems/Index. The check is
+                // case-sensitive, so /test/ is not rewritten.
                 if (path.StartsWith("/Test/"))
                 {
-                    context.Request.Path = path.Replace("Test", "PIM");
+                    context.Request.Path = "/PIM/" + path.Substring("/Test/".Length);
                 }
                 await next();
             });

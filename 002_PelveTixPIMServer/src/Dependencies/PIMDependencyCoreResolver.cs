@@ -61,9 +61,9 @@ namespace PelveTix.PIM.Server.Dependencies
         public void Register(IServiceCollection services, EnvironmentMode environmentMode)
         {
             // This builds a temporary provider only to read AppSettings while registration is
-            // still running. AppSettings must be registered before this resolver runs, otherwise
-            // appSettings is null and the next lines throw.
-            var serviceProvider = services.BuildServiceProvider();
+            // still running, and disposes it when Register returns. AppSettings must be registered
+            // before this resolver runs, otherwise appSettings is null and the next lines throw.
+            using var serviceProvider = services.BuildServiceProvider();
             var appSettings = serviceProvider.GetService<AppSettings>();
 
             services.AddTransient<IAuthExportRoleEntityService, AuthExportRoleEntityPIMSampleService>();

@@ -258,6 +258,11 @@ namespace PelveTix.PIM.Server.Code.Helpers
             });
             countries.Add(new()
             {
+                Text = "Côte d'Ivoire",
+                Value = "CI"
+            });
+            countries.Add(new()
+            {
                 Text = "Croatia",
                 Value = "HR"
             });
