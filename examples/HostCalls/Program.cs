@@ -20,7 +20,7 @@ using PelveTix.Shared.Server.Services;
 if (args.Length < 2)
 {
     Console.WriteLine("""
-        Run from 002_PelveTixPIMServer/src after the program has started there once:
+        Run from src/PelveTix.PIM.Server after the program has started there once:
           info <tenant> | export <tenant> <file> [--no-catalogs] | import <file> <tenant> | exterminate <tenant>
           exportdata <tenant> [<exportServiceId> <entityId>...] | anonymize <days> | syncdates <tenant> | hostservices <tenant>
         """);

@@ -18,7 +18,7 @@ public class PIMAppFactory : WebApplicationFactory<Program>
 
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
-        builder.UseSolutionRelativeContentRoot("002_PelveTixPIMServer/src", "*.sln");
+        builder.UseSolutionRelativeContentRoot("src/PelveTix.PIM.Server", "*.sln");
         builder.UseEnvironment("Development");
         builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(new Dictionary<string, string>
         {
