@@ -83,8 +83,8 @@ public class CatalogService : ICatalogService
 		IDbContextTransaction? dbBaseContextTransaction = null;
 		try
 		{
-			using var db = dbBaseContextTransaction = baseDbTransactionHandler.BeginTransaction();
-			using var id = dbContextTransaction = await _storage.BeginTransactionAsync();
+			using var baseTransactionScope = dbBaseContextTransaction = baseDbTransactionHandler.BeginTransaction();
+			using var pimTransactionScope = dbContextTransaction = await _storage.BeginTransactionAsync();
 
 			await _customFieldValueService.AddValuesForEntityAsync(model.CustomFieldValues, model.CatalogId, tenantId, baseDbTransactionHandler, cancellationToken);
 			_storage.Add(newModel);
@@ -191,8 +191,8 @@ public class CatalogService : ICatalogService
 		IDbContextTransaction? dbBaseContextTransaction = null;
 		try
 		{
-			using var db = dbBaseContextTransaction = baseDbTransactionHandler.BeginTransaction();
-			using var id = dbContextTransaction = await _storage.BeginTransactionAsync();
+			using var baseTransactionScope = dbBaseContextTransaction = baseDbTransactionHandler.BeginTransaction();
+			using var pimTransactionScope = dbContextTransaction = await _storage.BeginTransactionAsync();
 
 			await _customFieldValueService.UpdateValuesForEntityAsync(model.CustomFieldValues, CrudMode.Update, model.CatalogId, tenantId, baseDbTransactionHandler, cancellationToken);
 
@@ -227,7 +227,7 @@ public class CatalogService : ICatalogService
 		return result;
 	}
 
-	public async Task<ServerResponse> DeleteProductAsync(string producVarianttId, string catalogId, string tenantId, CancellationToken cancellationToken = default)
+	public async Task<ServerResponse> DeleteProductAsync(string productVariantId, string catalogId, string tenantId, CancellationToken cancellationToken = default)
 	{
 		var result = new ServerResponse();
 
@@ -238,7 +238,7 @@ public class CatalogService : ICatalogService
 			return result;
 		}
 
-		var dbModelToRemove = dbModel.CatalogProductVariants.FirstOrDefault(x => x.ProductVariantId == producVarianttId);
+		var dbModelToRemove = dbModel.CatalogProductVariants.FirstOrDefault(x => x.ProductVariantId == productVariantId);
 		if (dbModelToRemove == null)
 		{
 			result.Errors.Add("Failed to remove product variant from catalog. Entity could not be found, or it might have been deleted");
@@ -252,7 +252,7 @@ public class CatalogService : ICatalogService
 		// level is optional and is skipped when missing.
 		var productVariant = _storage.ProductVariants.Include(productVariant => productVariant.Product)
 													 .ThenInclude(product => product.Category)
-													 .FirstOrDefault(productVariant => productVariant.ProductVariantId == producVarianttId);
+													 .FirstOrDefault(productVariant => productVariant.ProductVariantId == productVariantId);
 
 		if (productVariant is not null)
 		{

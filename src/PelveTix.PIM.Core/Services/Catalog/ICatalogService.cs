@@ -31,11 +31,10 @@ public interface ICatalogService
     );
 
     /// <summary>
-    /// Removes a product variant from a catalog; the first parameter is a variant ID despite its
-    /// spelling.
+    /// Removes a product variant from a catalog, not the variant itself.
     /// </summary>
     Task<ServerResponse> DeleteProductAsync(
-        string producVarianttId,
+        string productVariantId,
         string catalogId,
         string tenantId,
         CancellationToken cancellationToken = default

@@ -147,7 +147,7 @@ public class CategoryExportService : IExportTemplateEntityService, IExportAPIDat
                                category.DeletedUtc == null &&
                                category.Products.Any(product => product.ProductVariants.Any(productVariant => productVariant.DeletedUtc == null &&
                                                                                                               productVariant.CatalogProductVariants.Any(catalogProductVariant => catalogProductVariant.CatalogId == catalogId))))
-            .OrderBy(product => product.ModifiedUtc);
+            .OrderBy(category => category.ModifiedUtc);
         // The total counts every matching category, not just the current page.
         exportItemModel.TotalNumberOfItems = allCategories.Count();
         // Page numbers start at 1 and values below 1 count as 1; for example page 3 with take 50
@@ -165,7 +165,7 @@ public class CategoryExportService : IExportTemplateEntityService, IExportAPIDat
         // only for these.
         var categoryCustomFields = _customFieldService.GetCustomFieldsByEntity(PIMCoreAppConfigDefinition.CustomFieldEntityCategoryDefinition.CustomFieldEntityDefinitionId, exportTemplate.TenantId).Where(authCustomFieldModel => exportCustomFieldIds.Contains(authCustomFieldModel.CustomFieldId));
         var categoryCustomFieldValues = new List<CustomFieldWithValueModel>();
-        var categoryIds = categories.Where(product => !string.IsNullOrEmpty(product.CategoryId)).Select(product => product.CategoryId);
+        var categoryIds = categories.Where(category => !string.IsNullOrEmpty(category.CategoryId)).Select(category => category.CategoryId);
         if (categoryIds.Any())
         {
             categoryCustomFieldValues = _customFieldValueService.GetCustomFieldsWithValues(categoryIds, PIMCoreAppConfigDefinition.CustomFieldEntityCategoryDefinition.CustomFieldEntityDefinitionId, exportTemplate.TenantId, categoryCustomFields.Select(customField => customField.CustomFieldId));
@@ -230,12 +230,12 @@ public class CategoryExportService : IExportTemplateEntityService, IExportAPIDat
         var friendlyId = new ExportTemplateDataItem { PropertyId = _ca_friendlyIdProperty.Id };
         var name = new ExportTemplateDataItem { PropertyId = _ca_nameProperty.Id };
         var description = new ExportTemplateDataItem { PropertyId = _ca_descriptionProperty.Id };
-        foreach (var product in categories)
+        foreach (var category in categories)
         {
             // Missing text is written as an empty string so that all columns keep the same length.
-            friendlyId.Values.Add(product?.FriendlyId ?? "");
-            name.Values.Add(product?.Name ?? "");
-            description.Values.Add(product?.Description ?? "");
+            friendlyId.Values.Add(category?.FriendlyId ?? "");
+            name.Values.Add(category?.Name ?? "");
+            description.Values.Add(category?.Description ?? "");
         }
         var list = new List<ExportTemplateDataItem> { friendlyId, name, description };
 

@@ -399,17 +399,17 @@ namespace PelveTix.PIM.Server.Code.ExportTemplates
                 foreach (var customFieldId in customFieldIds)
                 {
                     var fieldKey = "";
-                    var isDatetimeField = false;
+                    var isDropdownField = false;
 
                     _exportServiceHelper.ApplyCustomFieldInfo(productCustomFields, customFieldId, ref fieldKey,
-                        ref isDatetimeField);
+                        ref isDropdownField);
 
                     // The category definitions are consulted when the product definitions gave no
-                    // key, or did not mark the field as a date/time field.
-                    if (string.IsNullOrEmpty(fieldKey) || !isDatetimeField)
+                    // key, or did not mark the field as a dropdown field.
+                    if (string.IsNullOrEmpty(fieldKey) || !isDropdownField)
                     {
                         _exportServiceHelper.ApplyCustomFieldInfo(categoryCustomFields, customFieldId, ref fieldKey,
-                           ref isDatetimeField);
+                           ref isDropdownField);
                     }
 
                     var exportTemplateDataItem = new ExportTemplateDataItem
@@ -428,9 +428,9 @@ namespace PelveTix.PIM.Server.Code.ExportTemplates
                                                                   x.CustomFieldId == customFieldId && x.EntityId == item.CategoryId);
 
                         var value = customFieldWithStringValueModel != null ? customFieldWithStringValueModel.Value : "";
-                        // Only non-empty date/time values are normalised, and an empty value stays
+                        // Only non-empty dropdown values are normalised, and an empty value stays
                         // as an empty string.
-                        if (isDatetimeField && !string.IsNullOrEmpty(value))
+                        if (isDropdownField && !string.IsNullOrEmpty(value))
                         {
                             value = _exportServiceHelper.NormalizeFieldValue(value);
                         }

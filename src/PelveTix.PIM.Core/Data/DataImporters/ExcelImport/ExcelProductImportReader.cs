@@ -142,8 +142,8 @@ public class ExcelProductImportReader
             // A blank header cell still counts as a column while the row above has text, giving a
             // header with an empty field key. A header in row 1 has no row above: reading row 0 made
             // ClosedXML throw.
-            var nextRawValue = headerRowNumber > 1 ? GetCellValue(worksheet, headerRowNumber - 1, columnNumber) : string.Empty;
-            if (string.IsNullOrWhiteSpace(rawValue) && string.IsNullOrEmpty(nextRawValue))
+            var rawValueAbove = headerRowNumber > 1 ? GetCellValue(worksheet, headerRowNumber - 1, columnNumber) : string.Empty;
+            if (string.IsNullOrWhiteSpace(rawValue) && string.IsNullOrEmpty(rawValueAbove))
             {
                 break;
             }
