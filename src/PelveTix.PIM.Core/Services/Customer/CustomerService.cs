@@ -147,8 +147,8 @@ namespace PelveTix.PIM.Core.Services.Customer
             {
                 EntityId = model.CustomerId
             };
-            var dbPIMContextTransaction = (IDbContextTransaction)null!;
-            var dbBaseContextTransaction = (IDbContextTransaction)null!;
+            IDbContextTransaction dbPIMContextTransaction = null!;
+            IDbContextTransaction dbBaseContextTransaction = null!;
             var dbBaseTransactionHandler = _instanceContractBaseCreator.CreateBaseDbTransactionHandler(true);
             try
             {
@@ -291,8 +291,8 @@ namespace PelveTix.PIM.Core.Services.Customer
         public async Task<ServerResponse> UpdateAsync(CustomerUpdateModel model, string tenantId, CancellationToken cancellationToken = default)
         {
             var response = new ServerResponse();
-            var dbPIMContextTransaction = (IDbContextTransaction)null!;
-            var dbBaseContextTransaction = (IDbContextTransaction)null!;
+            IDbContextTransaction dbPIMContextTransaction = null!;
+            IDbContextTransaction dbBaseContextTransaction = null!;
             var dbBaseTransactionHandler = _instanceContractBaseCreator.CreateBaseDbTransactionHandler(true);
             try
             {

@@ -64,10 +64,7 @@ public class CategoryExportService : IExportTemplateEntityService, IExportAPIDat
         var customFields = _customFieldService.GetCustomFieldsByEntity(PIMCoreAppConfigDefinition.CustomFieldEntityCategoryDefinition.CustomFieldEntityDefinitionId, tenantId);
         // Every custom field gets sort order 10000 and type Unknown, so it follows the fixed
         // fields when sorted by order; its real data type is looked up only in GetFieldSpecs.
-        var list = customFields.Select(x => new ExportTemplateEntityProperty(x.CustomFieldId, $"Category - {x.Title}", 10000, ExportTemplateEntityPropertyType.Unknown, true, true)).ToList();
-        var returnList = new List<ExportTemplateEntityProperty>();
-        returnList.AddRange(list);
-        return returnList;
+        return customFields.Select(x => new ExportTemplateEntityProperty(x.CustomFieldId, $"Category - {x.Title}", 10000, ExportTemplateEntityPropertyType.Unknown, true, true)).ToList();
     }
     public List<ExportTemplateEntityProperty> GetAllProperties(string tenantId)
     {

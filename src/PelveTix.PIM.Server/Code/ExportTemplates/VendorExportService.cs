@@ -67,12 +67,9 @@ namespace PelveTix.PIM.Server.Code.ExportTemplates
         public List<ExportTemplateEntityProperty> GetCustomFields(string tenantId)
         {
             List<AuthCustomFieldModel> customFields = _customFieldService.GetCustomFieldsByEntity(PIMCoreAppConfigDefinition.CustomFieldEntityVendorDefinition.CustomFieldEntityDefinitionId, tenantId);
-            List<ExportTemplateEntityProperty> vendorProperties = customFields
+            return customFields
                 .Select(x => new ExportTemplateEntityProperty(x.CustomFieldId, "Vendor - " + x.Title, 10000))
                 .ToList();
-            List<ExportTemplateEntityProperty> properties = new List<ExportTemplateEntityProperty>();
-            properties.AddRange(vendorProperties);
-            return properties;
         }
 
         public List<ExportTemplateDataItem> GetData(List<string> entityIds, List<string>? customFieldIds, Dictionary<string, string> customParameters, string tenantId)
@@ -113,7 +110,7 @@ namespace PelveTix.PIM.Server.Code.ExportTemplates
         /// </summary>
         public IEnumerable<FieldSpec> GetFieldSpecs(ExportTemplate exportTemplate)
         {
-            List<ExportTemplateJsonItem> exportFields = JsonConvert.DeserializeObject<List<ExportTemplateJsonItem>>(exportTemplate.PropertiesReadableJson) as List<ExportTemplateJsonItem>;
+            List<ExportTemplateJsonItem> exportFields = JsonConvert.DeserializeObject<List<ExportTemplateJsonItem>>(exportTemplate.PropertiesReadableJson);
             List<AuthCustomFieldModel> vendorCustomFields = _customFieldService.GetCustomFieldsByEntity(PIMCoreAppConfigDefinition.CustomFieldEntityVendorDefinition.CustomFieldEntityDefinitionId, exportTemplate.TenantId);
             IEnumerable<FieldSpec> fieldSpecs = _exportServiceHelper.Flatten(exportFields)
                 .Select(exportTemplateJsonItem =>
@@ -172,7 +169,7 @@ namespace PelveTix.PIM.Server.Code.ExportTemplates
             {
                 return result;
             }
-            List<ExportTemplateJsonItem> exportFields = JsonConvert.DeserializeObject<List<ExportTemplateJsonItem>>(exportTemplate.PropertiesReadableJson) as List<ExportTemplateJsonItem>;
+            List<ExportTemplateJsonItem> exportFields = JsonConvert.DeserializeObject<List<ExportTemplateJsonItem>>(exportTemplate.PropertiesReadableJson);
             IEnumerable<ExportTemplateJsonItem> exportFlatFields = _exportServiceHelper.Flatten(exportFields);
             IEnumerable<string> exportCustomFieldIds = exportFlatFields.Where(exportField => exportField.IsCustomField).Select(exportField => exportField.Id);
             // Custom field definitions are limited to those the template actually selects. This

@@ -100,7 +100,7 @@ public class ExportServiceHelper
     {
         var fieldValue = new FieldValue
         {
-            FieldKey = (string.IsNullOrEmpty(customFieldModel.FieldKey) ? GetCustomFieldFieldKey(customFieldModel) ?? fallbackFieldKey : customFieldModel.FieldKey)!,
+            FieldKey = string.IsNullOrEmpty(customFieldModel.FieldKey) ? GetCustomFieldFieldKey(customFieldModel) ?? fallbackFieldKey : customFieldModel.FieldKey,
             Value = GetDefaultValue(customFieldModel)
         };
         return fieldValue;
@@ -116,7 +116,7 @@ public class ExportServiceHelper
         {
             FieldKey = string.IsNullOrEmpty(customFieldValueEntityModel.FieldKey) ? GetCustomFieldFieldKey(customFieldValueEntityModel) ?? fallbackFieldKey : customFieldValueEntityModel.FieldKey,
             Value = GetValue(customFieldValueEntityModel)
-        }!;
+        };
         return fieldValue;
     }
 

@@ -43,9 +43,9 @@ namespace PelveTix.PIM.Server.Code.Helpers
             /// Keeps the input order, one model per entity; an empty list gives an empty list, and
             /// a null element throws inside EntityToListModel.
             /// </summary>
-            public static List<ProductVariantListModel> EntitiesToListModel(System.Collections.Generic.List<ProductVariant> entities)
+            public static List<ProductVariantListModel> EntitiesToListModel(List<ProductVariant> entities)
             {
-                System.Collections.Generic.List<ProductVariantListModel> models = new System.Collections.Generic.List<ProductVariantListModel>();
+                List<ProductVariantListModel> models = new List<ProductVariantListModel>();
                 foreach (ProductVariant entity in entities)
                 {
                     models.Add(EntityToListModel(entity));
@@ -68,11 +68,11 @@ namespace PelveTix.PIM.Server.Code.Helpers
                     FriendlyId = entity.FriendlyId,
                     ModifiedUtc = entity.ModifiedUtc,
 
-                    CategoryId = entity.Product?.Category?.FriendlyId ?? null,
-                    CategoryName = entity.Product?.Category?.Name ?? null,
+                    CategoryId = entity.Product?.Category?.FriendlyId,
+                    CategoryName = entity.Product?.Category?.Name,
 
-                    ProductId = entity.Product?.FriendlyId ?? null,
-                    ProductName = entity.Product?.Name ?? null,
+                    ProductId = entity.Product?.FriendlyId,
+                    ProductName = entity.Product?.Name,
 
                     DataEntrySource = entity.DataEntrySource
                 };

@@ -39,8 +39,7 @@ namespace PelveTix.PIM.Server.Code.Impersonate
     /// </summary>
     public List<AuthSharedUserBaseModel> Filter(ImpersonateFilterParams impersonateFilterParams)
     {
-      var activeUsers = impersonateFilterParams.ActiveUsers;
-      return activeUsers;
+      return impersonateFilterParams.ActiveUsers;
     }
 
     /// <summary>

@@ -82,10 +82,7 @@ namespace PelveTix.PIM.Server.Code.Settings
 
     public IEnumerable<SharedSettingWithValue> GetUserSharedSettings(IServiceProvider serviceProvider, IEnvironmentHandler environmentHandler)
     {
-      var res = new List<SharedSettingWithValue>();
-      var settings = serviceProvider.GetService<PIMAppSettings>();
-
-      return res;
+      return new List<SharedSettingWithValue>();
     }
 
     /// <summary>
@@ -94,7 +91,6 @@ namespace PelveTix.PIM.Server.Code.Settings
     public IEnumerable<SharedSettingWithValue> GetTenantSharedSettings(IServiceProvider serviceProvider, IEnvironmentHandler environmentHandler)
     {
       var res = new List<SharedSettingWithValue>();
-      var settings = serviceProvider.GetService<PIMAppSettings>();
 
       var actionType = SharedSettingActionType.Add;
 

@@ -213,7 +213,7 @@ public class ExcelProductImportReader
 
     private static bool TryDeserializeJsonArray(string value, out List<object?>? result)
     {
-        result = default(List<object?>?);
+        result = null;
 
         if (string.IsNullOrWhiteSpace(value))
         {

@@ -39,7 +39,7 @@ namespace PelveTix.PIM.Core.Services.Product.ValidationRules
             // and is rejected.
             if(string.IsNullOrEmpty(_data?.CategoryId) && !string.IsNullOrEmpty(_product.CategoryId))
             {
-                foundErrors.Add($"{DataEntrySourceSystemRelationErrorMessage}");
+                foundErrors.Add(DataEntrySourceSystemRelationErrorMessage);
                 return;
             }
 
@@ -48,7 +48,7 @@ namespace PelveTix.PIM.Core.Services.Product.ValidationRules
             // pass.
             if (!string.IsNullOrEmpty(_data?.CategoryId) && !_data.CategoryId.Equals(_product.CategoryId, StringComparison.OrdinalIgnoreCase))
             {
-                foundErrors.Add($"{DataEntrySourceSystemRelationErrorMessage}");
+                foundErrors.Add(DataEntrySourceSystemRelationErrorMessage);
             }
 
         }
