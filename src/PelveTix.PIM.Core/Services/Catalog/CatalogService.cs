@@ -95,11 +95,10 @@ public class CatalogService : ICatalogService
 		}
 		catch (Exception)
 		{
-			// Each rollback is guarded because the exception may come before one or both
-			// transactions were opened, or after the using declarations disposed (and so rolled
-			// back) them. The exception is rethrown so the caller sees the failure.
-			if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-			if (dbContextTransaction?.GetDbTransaction().Connection != null) await dbContextTransaction.RollbackAsync();
+			// Only a transaction still open is rolled back. The exception is rethrown so the caller
+			// sees the failure.
+			await dbBaseContextTransaction.RollbackIfOpenAsync();
+			await dbContextTransaction.RollbackIfOpenAsync();
 			throw;
 		}
 
@@ -219,8 +218,8 @@ public class CatalogService : ICatalogService
 		}
 		catch (Exception)
 		{
-			if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync(cancellationToken);
-			if (dbContextTransaction?.GetDbTransaction().Connection != null) await dbContextTransaction.RollbackAsync(cancellationToken);
+			await dbBaseContextTransaction.RollbackIfOpenAsync(cancellationToken);
+			await dbContextTransaction.RollbackIfOpenAsync(cancellationToken);
 			throw;
 		}
 

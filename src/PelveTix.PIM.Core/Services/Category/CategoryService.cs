@@ -122,10 +122,9 @@ public class CategoryService : ICategoryService
         }
         catch (Exception)
         {
-            // Both transactions are rolled back, then the exception is rethrown unchanged. One the
-            // using blocks already disposed was rolled back there and has no connection left.
-            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+            // Both transactions are rolled back, then the exception is rethrown unchanged.
+            await dbBaseContextTransaction.RollbackIfOpenAsync();
+            await dbPIMContextTransaction.RollbackIfOpenAsync();
             throw;
         }
 
@@ -237,8 +236,8 @@ public class CategoryService : ICategoryService
         }
         catch (Exception)
         {
-            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+            await dbBaseContextTransaction.RollbackIfOpenAsync();
+            await dbPIMContextTransaction.RollbackIfOpenAsync();
             throw;
         }
 

@@ -165,8 +165,8 @@ namespace PelveTix.PIM.Core.Services.Customer
             }
             catch (Exception)
             {
-                if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-                if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+                await dbBaseContextTransaction.RollbackIfOpenAsync();
+                await dbPIMContextTransaction.RollbackIfOpenAsync();
                 // The exception is rethrown, so only validation problems come back in Errors.
                 throw;
             }
@@ -309,8 +309,8 @@ namespace PelveTix.PIM.Core.Services.Customer
             }
             catch (Exception)
             {
-                if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-                if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+                await dbBaseContextTransaction.RollbackIfOpenAsync();
+                await dbPIMContextTransaction.RollbackIfOpenAsync();
                 throw;
             }
 

@@ -303,8 +303,8 @@ public class ProductService : IProductService
         }
         catch (Exception)
         {
-            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+            await dbBaseContextTransaction.RollbackIfOpenAsync();
+            await dbPIMContextTransaction.RollbackIfOpenAsync();
             throw;
         }
 

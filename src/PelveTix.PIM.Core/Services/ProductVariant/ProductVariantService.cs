@@ -152,8 +152,8 @@ public class ProductVariantService : IProductVariantService
         }
         catch (Exception)
         {
-            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+            await dbBaseContextTransaction.RollbackIfOpenAsync();
+            await dbPIMContextTransaction.RollbackIfOpenAsync();
             throw;
         }
 
@@ -288,8 +288,8 @@ public class ProductVariantService : IProductVariantService
         }
         catch (Exception)
         {
-            if (dbBaseContextTransaction?.GetDbTransaction().Connection != null) await dbBaseContextTransaction.RollbackAsync();
-            if (dbPIMContextTransaction?.GetDbTransaction().Connection != null) await dbPIMContextTransaction.RollbackAsync();
+            await dbBaseContextTransaction.RollbackIfOpenAsync();
+            await dbPIMContextTransaction.RollbackIfOpenAsync();
             throw;
         }
 
